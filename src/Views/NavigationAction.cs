@@ -1,0 +1,19 @@
+using System.Windows.Forms;
+using HabitTrack.Desktop.Controllers;
+using HabitTrack.Desktop.Models;
+using HabitTrack.Desktop.UI;
+using HabitTrack.Desktop.UI.Themes;
+
+namespace HabitTrack.Desktop.Views;
+
+/// <summary>Acciones que el hub devuelve a la ventana principal.</summary>
+public enum NavigationAction
+{
+    /// <summary>
+    /// Returned to the main window, which acts on it; the order carries no meaning of its own.
+    /// </summary>
+    Exit,
+    OpenWorkspace,
+    ChangeWorkspace,
+    Logout,
+}
