@@ -38,7 +38,7 @@ namespace HabitTrack.Desktop.Services
                     LastError = response.StatusCode switch
                     {
                         HttpStatusCode.Unauthorized => "Correo o contraseña incorrectos.",
-                        HttpStatusCode.TooManyRequests => "Demasiados intentos. Esperá 15 minutos e intentá de nuevo.",
+                        (HttpStatusCode)429 => "Demasiados intentos. Esperá 15 minutos e intentá de nuevo.",
                         var code when (int)code >= 500 => $"El servidor tuvo un problema ({(int)code}). Probá de nuevo en unos minutos.",
                         _ => ReadError(json) ?? $"El servidor rechazó el inicio de sesión ({(int)response.StatusCode}).",
                     };
@@ -219,7 +219,11 @@ namespace HabitTrack.Desktop.Services
         }
 
         // Quita el sobre {data,error}; null si no hay sobre.
-        public static T? Unwrap<T>(string json) => JsonConvert.DeserializeObject<ApiEnvelope<T>>(json)?.Data;
+        public static T? Unwrap<T>(string json)
+        {
+            var envelope = JsonConvert.DeserializeObject<ApiEnvelope<T>>(json);
+            return envelope == null ? default : envelope.Data;
+        }
 
         // El sobre de error se lee como stub: el tipo no aporta nada para el mensaje.
         private static string? ReadError(string json)

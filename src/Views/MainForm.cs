@@ -102,7 +102,7 @@ public class MainForm : Form
 
         DueDateInput.Bind(dtpDueDate, dtpDueTime);
         // A null value starts the pickers with no due date set.
-        DueDateInput.Show(dtpDueDate, dtpDueTime, null, noTime: false);
+        DueDateInput.Show(dtpDueDate, dtpDueTime, null, hasTime: false);
 
         RefreshRoutes();
         RefreshTasks();
@@ -177,7 +177,7 @@ public class MainForm : Form
         txtTaskTitle.Clear();
         txtTaskDescription.Clear();
         cboPriority.SelectedItem = TaskPriority.Media;
-        DueDateInput.Show(dtpDueDate, dtpDueTime, null, noTime: false);
+        DueDateInput.Show(dtpDueDate, dtpDueTime, null, hasTime: false);
         // Index 0 resets the assignee to the first entry in the list.
         cboAssignee.SelectedIndex = 0;
         txtTaskTitle.Focus();
@@ -944,7 +944,6 @@ public class MainForm : Form
             this.txtTaskTitle.Location = new System.Drawing.Point(100, 25);
             this.txtTaskTitle.MaxLength = 255;
             this.txtTaskTitle.Name = "txtTaskTitle";
-            this.txtTaskTitle.PlaceholderText = "¿Qué hay que hacer?";
             this.txtTaskTitle.Size = new System.Drawing.Size(330, 23);
             this.txtTaskTitle.TabIndex = 1;
             // 
@@ -963,7 +962,6 @@ public class MainForm : Form
             this.txtTaskDescription.MaxLength = 1000;
             this.txtTaskDescription.Multiline = true;
             this.txtTaskDescription.Name = "txtTaskDescription";
-            this.txtTaskDescription.PlaceholderText = "Detalles (opcional)";
             this.txtTaskDescription.Size = new System.Drawing.Size(330, 44);
             this.txtTaskDescription.TabIndex = 3;
             // 
@@ -1092,7 +1090,6 @@ public class MainForm : Form
             | System.Windows.Forms.AnchorStyles.Right)));
             this.txtSearch.Location = new System.Drawing.Point(12, 196);
             this.txtSearch.Name = "txtSearch";
-            this.txtSearch.PlaceholderText = "Buscar por título, descripción o ruta (Ctrl+F)";
             this.txtSearch.Size = new System.Drawing.Size(696, 23);
             this.txtSearch.TabIndex = 1;
             this.txtSearch.TextChanged += new System.EventHandler(this.Filter_Changed);

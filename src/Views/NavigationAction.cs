@@ -1,8 +1,6 @@
 using System.Windows.Forms;
 using HabitTrack.Desktop.Controllers;
 using HabitTrack.Desktop.Models;
-using HabitTrack.Desktop.UI;
-using HabitTrack.Desktop.UI.Themes;
 
 namespace HabitTrack.Desktop.Views;
 
