@@ -43,7 +43,7 @@ public class Server
         }) { IsBackground = true }.Start();
     }
 
-    public void Stop() => _listener.Close();
+    public void Stop() => _listener.Stop();
 
     private void Serve(HttpListenerContext context)
     {
