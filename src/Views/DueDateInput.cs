@@ -15,7 +15,12 @@ public static class DueDateInput
     /// Keeps the time picker enabled only while the date picker is checked.
     /// </summary>
     public static void Bind(DateTimePicker date, DateTimePicker time)
-        => date.ValueChanged += (_, _) => time.Enabled = date.Checked;
+    {
+        date.ValueChanged += (_, _) => time.Enabled = date.Checked;
+        // Mono raises no ValueChanged when only the box is ticked, by mouse or by the space bar.
+        date.MouseUp += (_, _) => time.Enabled = date.Checked;
+        date.KeyUp += (_, _) => time.Enabled = date.Checked;
+    }
 
     /// <summary>
     /// Fills both pickers from a saved deadline. A null due leaves the date unchecked on today;

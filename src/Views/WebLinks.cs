@@ -24,9 +24,11 @@ public static class WebLinks
     {
         try
         {
-            // UseShellExecute must be true to open a URL or document with its associated program
-            // rather than launch it as an executable.
-            Process.Start(new ProcessStartInfo(url) { UseShellExecute = true });
+            // On Windows UseShellExecute opens a URL or document with its associated program rather
+            // than launch it as an executable; Mono on Unix does not, so there xdg-open gets it.
+            Process.Start(Environment.OSVersion.Platform == PlatformID.Unix
+                ? new ProcessStartInfo("xdg-open", $"\"{url}\"") { UseShellExecute = false }
+                : new ProcessStartInfo(url) { UseShellExecute = true });
         }
         catch (Exception ex)
         {

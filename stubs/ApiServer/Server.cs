@@ -45,8 +45,22 @@ public class Server
 
     public void Stop() => _listener.Stop();
 
+    // The backend's own web pages that the client links to (Config.WebPages).
+    private static readonly Dictionary<string, string> Pages = new()
+    {
+        ["terminos"] = "Términos y condiciones",
+        ["privacidad"] = "Política de privacidad",
+    };
+
     private void Serve(HttpListenerContext context)
     {
+        if (Pages.TryGetValue(context.Request.Url.AbsolutePath.Trim('/'), out var title))
+        {
+            Send(context, 200, "text/html; charset=utf-8", Encoding.UTF8.GetBytes(
+                $"<!DOCTYPE html><html><head><meta charset=\"utf-8\"><title>{title}</title></head>" +
+                $"<body><h1>{title}</h1><p>{title} del servicio de tareas (página del reemplazo local del backend).</p></body></html>"));
+            return;
+        }
         Reply reply;
         try
         {
@@ -61,12 +75,16 @@ public class Server
         {
             reply = Fail(400, "Cuerpo JSON inválido");
         }
-        var bytes = Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(
-            new { success = reply.Status < 400, data = reply.Data, error = reply.Error }));
+        Send(context, reply.Status, "application/json; charset=utf-8", Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(
+            new { success = reply.Status < 400, data = reply.Data, error = reply.Error })));
+    }
+
+    private static void Send(HttpListenerContext context, int status, string contentType, byte[] bytes)
+    {
         try
         {
-            context.Response.StatusCode = reply.Status;
-            context.Response.ContentType = "application/json; charset=utf-8";
+            context.Response.StatusCode = status;
+            context.Response.ContentType = contentType;
             context.Response.OutputStream.Write(bytes, 0, bytes.Length);
             context.Response.Close();
         }
