@@ -72,8 +72,14 @@ public class TaskController
             if (a.DueDate is not null && a.Priority != b.Priority)
                 return b.Priority.CompareTo(a.Priority);
         }
+        else
+        {
+            // Completed tasks go by when they were closed, most recent first.
+            var byCompletion = Nullable.Compare(b.CompletedAt, a.CompletedAt);
+            if (byCompletion != 0) return byCompletion;
+        }
 
-        // Final tie-break, most recently updated first; for completed tasks this is the only key.
+        // Final tie-break, most recently updated first.
         return b.UpdatedAt.CompareTo(a.UpdatedAt);
     }
 

@@ -22,7 +22,7 @@ namespace HabitTrack.Desktop.Models
         public string? Description { get; set; }
         public TaskType Type { get; set; } = TaskType.Task;
         public TaskStatus Status { get; set; } = TaskStatus.Pending;
-        public TaskPriority Priority { get; set; } = TaskPriority.Medium;
+        public TaskPriority Priority { get; set; } = TaskPriority.Media;
 
         /// <summary>Frecuencia desde el nivel de manejo de recurrencia.</summary>
         public EffortLevel EffortLevel { get; set; } = EffortLevel.Level0;

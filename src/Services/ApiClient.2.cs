@@ -235,10 +235,15 @@ namespace HabitTrack.Desktop.Services
         /// <summary>Extrae el contenido de { success, data }; devuelve el valor por defecto si no hay envoltorio.</summary>
         public static T? Unwrap<T>(string json)
         {
-            // A malformed body makes DeserializeObject throw, and Unwrap does not catch it;
-            // callers in this class rely on their own try blocks.
-            var envelope = JsonConvert.DeserializeObject<ApiEnvelope<T>>(json);
-            return envelope == null ? default : envelope.Data;
+            try
+            {
+                var envelope = JsonConvert.DeserializeObject<ApiEnvelope<T>>(json);
+                return envelope == null ? default : envelope.Data;
+            }
+            catch (JsonException)
+            {
+                return default;
+            }
         }
 
         /// <summary>Captura el mensaje de error del envoltorio. Una respuesta no-JSON simplemente no trae error.</summary>

@@ -221,8 +221,15 @@ namespace HabitTrack.Desktop.Services
         // Quita el sobre {data,error}; null si no hay sobre.
         public static T? Unwrap<T>(string json)
         {
-            var envelope = JsonConvert.DeserializeObject<ApiEnvelope<T>>(json);
-            return envelope == null ? default : envelope.Data;
+            try
+            {
+                var envelope = JsonConvert.DeserializeObject<ApiEnvelope<T>>(json);
+                return envelope == null ? default : envelope.Data;
+            }
+            catch (JsonException)
+            {
+                return default; // no era el sobre (proxy, pantalla de error, ...)
+            }
         }
 
         // El sobre de error se lee como stub: el tipo no aporta nada para el mensaje.

@@ -176,7 +176,9 @@ public class HorizonsForm : Form
     {
         if (e.Node?.Tag is NodeInfo info)
             ShowDetails(info);
-        UpdatePermissionUi(checking: false);
+        // The refresh button is off only while the server refresh runs, so the stale permission
+        // is not shown meanwhile.
+        UpdatePermissionUi(checking: !btnRefresh.Enabled);
     }
 
     private void ShowDetails(NodeInfo info)

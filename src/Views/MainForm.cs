@@ -15,6 +15,8 @@ public class MainForm : Form
     private readonly TaskController _controller;
     private readonly HorizonController _horizons;
     private bool _askedToLogInAgain;
+    /// <summary>Fuente de la prioridad alta; una sola para todas las filas.</summary>
+    private Font? _boldFont;
 
     /// <summary>Color de aviso (por ejemplo, "por vencer"); oscuro para ser legible sobre blanco.</summary>
     private static readonly Color WarningText = Color.FromArgb(0xA0, 0x48, 0x00);
@@ -429,7 +431,7 @@ public class MainForm : Form
             // bold, and only while the task is open.
             if ((int)task.Priority >= (int)TaskPriority.Alta && !task.Completed)
             {
-                row.Cells[colPriority.Index].Style.Font = new Font(dgvTasks.Font, FontStyle.Bold);
+                row.Cells[colPriority.Index].Style.Font = _boldFont ??= new Font(dgvTasks.Font, FontStyle.Bold);
             }
             if (task.Id == selectedId)
             {
@@ -724,6 +726,7 @@ public class MainForm : Form
         if (disposing && (components != null))
         {
             components.Dispose();
+            _boldFont?.Dispose();
         }
         base.Dispose(disposing);
     }
