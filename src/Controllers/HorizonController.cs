@@ -152,7 +152,7 @@ namespace HabitTrack.Desktop.Controllers
             if (string.IsNullOrWhiteSpace(name)) return "Escribí un nombre.";
             // The length is measured after trimming, matching the trimmed name that is sent to the
             // server.
-            if (name.Trim().Length > 255) return $"El nombre puede tener hasta {255} caracteres.";
+            if (name.Trim().Length > Container.MaxNameLength) return $"El nombre puede tener hasta {Container.MaxNameLength} caracteres.";
             return null;
         }
 

@@ -17,7 +17,7 @@ public static class TokenStorage
     public static void SaveTokens(string accessToken, string refreshToken)
     {
         // Vencimiento asumido del access token: 15 minutos.
-        var expiry = DateTime.UtcNow.AddSeconds(900);
+        var expiry = DateTime.UtcNow.AddSeconds(Config.AccessTokenLifetimeSeconds);
         // The "O" format round-trips the UTC instant, for example 2024-03-05T10:15:00.0000000Z.
         var payload = $"{accessToken}|{refreshToken}|{expiry:O}";
         var protectedBytes = ProtectedData.Protect(
