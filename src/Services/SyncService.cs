@@ -194,11 +194,10 @@ public class SyncService
     public static Dictionary<string, object?> UpdateBody(Dictionary<string, object?> data)
     {
         // Copying the data keeps due_date and due_timezone only when the original log had them.
-        var body = new Dictionary<string, object?>(data)
+        return new Dictionary<string, object?>(data)
         {
             ["priority"] = ToServerPriority(data.GetValueOrDefault("priority")?.ToString())
         };
-        return body;
     }
 
     /// <summary>

@@ -138,8 +138,7 @@ public class HorizonsForm : Form
 
         // Nodes[0] always exists because the "Tareas sin ruta" node is added on every rebuild,
         // even with no horizons or routes.
-        var wanted = FindNode(tvContainers.Nodes, selected) ?? tvContainers.Nodes[0];
-        tvContainers.SelectedNode = wanted;
+        tvContainers.SelectedNode = FindNode(tvContainers.Nodes, selected) ?? tvContainers.Nodes[0];
     }
 
     private TreeNode AddNode(TreeNodeCollection nodes, NodeInfo info, string name, int image)

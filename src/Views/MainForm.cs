@@ -429,7 +429,7 @@ public class MainForm : Form
             }
             // This depends on the numeric order of TaskPriority. Alta and every value above it are
             // bold, and only while the task is open.
-            if ((int)task.Priority >= (int)TaskPriority.Alta && !task.Completed)
+            if (task.Priority >= TaskPriority.Alta && !task.Completed)
             {
                 row.Cells[colPriority.Index].Style.Font = _boldFont ??= new Font(dgvTasks.Font, FontStyle.Bold);
             }
