@@ -27,10 +27,10 @@ internal static class Program
         var api = new ApiClient();
         var authController = new AuthController(api);
 
-        bool usedServerSession = authController.TryResumeSession();
+        bool resumedSession = authController.TryResumeSession();
         while (true)
         {
-            if (!usedServerSession)
+            if (!resumedSession)
             {
                 using var login = new LoginForm(authController);
                 // Closing the login without OK ends the app.
@@ -38,7 +38,7 @@ internal static class Program
             }
             // Cleared so that after a logout the login form is shown; a resumed session skips it
             // only once.
-            usedServerSession = false;
+            resumedSession = false;
 
             // Only Logout loops back to the login; any other action ends the app.
             if (RunSession(api, authController) != NavigationAction.Logout) return;
@@ -60,9 +60,9 @@ internal static class Program
 
             authController.RememberWorkspace(hub.SelectedWorkspace);
 
-            var controller = new HorizonController(api, hub.SelectedWorkspace, authController.CurrentUser?.Id ?? "");
-            var taskController = new TaskController(api, controller);
-            using var main = new MainForm(taskController, controller);
+            var horizonController = new HorizonController(api, hub.SelectedWorkspace, authController.CurrentUser?.Id ?? "");
+            var taskController = new TaskController(api, horizonController);
+            using var main = new MainForm(taskController, horizonController);
             main.ShowDialog();
 
             // Only ChangeWorkspace returns to the hub; other actions go up to Main.
